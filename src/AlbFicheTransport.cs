@@ -114,9 +114,9 @@ public class AlbFicheTransport : MonoBehaviour, IMenu<AlbFicheTransportStyle, Al
 
         foreach (DataNode key in _timeTableByStop.Keys)
         {
-            RectTransform valueGameObject = _timeTableByStop[key];
-            if (valueGameObject)
-                Destroy(valueGameObject.gameObject);
+            RectTransform timeTable = _timeTableByStop[key];
+            if (timeTable)
+                Destroy(timeTable.gameObject);
         }
 
         // The dictionaries are cleared only after both loops, because clearing a dictionary while
@@ -246,9 +246,9 @@ public class AlbFicheTransport : MonoBehaviour, IMenu<AlbFicheTransportStyle, Al
             //Part minutes
             for (int j = 0; j < times[i]["minutes"].Count; j++)
             {
-                GameObject minut = Instantiate(minuteSample, minuteSample.transform.parent);
+                GameObject minute = Instantiate(minuteSample, minuteSample.transform.parent);
                 // Minutes are padded to two digits, so 5 becomes "05".
-                minut.GetComponent<Text>().text = times[i]["minutes"][j].AsInt.ToString("00");
+                minute.GetComponent<Text>().text = times[i]["minutes"][j].AsInt.ToString("00");
             }
 
             // The Minute template was copied along with the hour line, so each clone removes its
