@@ -277,9 +277,9 @@ public class AlbFicheTransport : MonoBehaviour, IMenu<AlbFicheTransportStyle, Al
     {
         Vector2 openPos;
         if (AlbatreMenuManager.IsSecondaryElement(CurrentData))
-            openPos = new Vector3(1440f, 0f);
+            openPos = new Vector2(1440f, 0f);
         else
-            openPos = Vector3.zero;
+            openPos = Vector2.zero;
 
         // Slides in over 0.15 s to x 1440 for secondary elements, or to 0 otherwise.
         UIAnim_GoToPosition anim = new UIAnim_GoToPosition(.15f, RectTr, openPos, InterpolationType.Lerp);

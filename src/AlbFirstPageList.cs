@@ -151,7 +151,7 @@ public class AlbFirstPageList : BaseListBehavior, IMenu<AlbFirstPageListStyle, A
     public IEnumerator OnOpen()
     {
         // Slides over 0.3 s from the offset set in Init to the origin.
-        UIAnim_GoToPosition animParent = new UIAnim_GoToPosition(0.3f, RectTr, new Vector3(0, 0, 0));
+        UIAnim_GoToPosition animParent = new UIAnim_GoToPosition(0.3f, RectTr, Vector3.zero);
         yield return animParent.DoAnimation();
     }
 
